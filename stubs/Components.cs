@@ -72,12 +72,8 @@ namespace UnityEngine
     {
         internal static void Step(float dt)
         {
-            foreach (var go in Engine.objects.ToArray())
-            {
-                var body = go.GetComponent<Rigidbody>();
-                if (body != null && go.activeInHierarchy)
-                    body.Step(dt);
-            }
+            foreach (var body in Object.FindObjectsOfType<Rigidbody>())
+                body.Step(dt);
         }
     }
 

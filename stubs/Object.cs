@@ -74,6 +74,20 @@ namespace UnityEngine
                 Engine.QueueDestroy(obj);
         }
 
+        /// <summary>Every component of type T on an active object of the running scene.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var found = new List<T>();
+            foreach (var go in Engine.objects)
+            {
+                if (go.activeInHierarchy)
+                    foreach (var component in go.components)
+                        if (component is T match)
+                            found.Add(match);
+            }
+            return found.ToArray();
+        }
+
         /// <summary>Copies a GameObject and all its children, as Engine.Instantiate describes.</summary>
         public static T Instantiate<T>(T original) where T : Object
         {
