@@ -150,6 +150,9 @@ public class GameManager : MonoBehaviour
     {
         state = GameState.PLAY;
         Time.timeScale = 1f;
+
+        if (OnPlayState != null)
+            OnPlayState();
     }
 
     public void BackToMenu()
@@ -173,6 +176,9 @@ public class GameManager : MonoBehaviour
 
         state = GameState.PLAY;
         obstacleManager.gameObject.SetActive(true);
+
+        if (OnPlayState != null)
+            OnPlayState();
     }
 
     public void ResetGame()

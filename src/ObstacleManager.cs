@@ -107,6 +107,7 @@ public class ObstacleManager : MonoBehaviour {
 
         GameObject padGameObject = jumpPadPool.Obtain();
         padGameObject.transform.position = new Vector3(x, checkpointY, currentZ + distance);
+        PlaceDiamondsAfterJump(x, currentZ);
         RemoveOffscreen r = padGameObject.GetComponent<RemoveOffscreen>();
         r.cameraTransform = cameraTransform;
         r.pool = jumpPadPool;
