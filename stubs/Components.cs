@@ -242,11 +242,8 @@ namespace UnityEngine
 
         public Material(Shader shader)
         {
-            this.shader = shader;
             name = shader.name;
         }
-
-        public Shader shader { get; private set; }
 
         public void SetFloat(int nameID, float value)
         {

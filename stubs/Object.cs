@@ -164,11 +164,6 @@ namespace UnityEngine
             return component;
         }
 
-        public T AddComponent<T>() where T : Component
-        {
-            return (T)AddComponent(typeof(T));
-        }
-
         /// <summary>The first component of type T (or a subtype), or null.</summary>
         public T GetComponent<T>()
         {
@@ -215,8 +210,6 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
 
         public Transform parent { get { return parentTransform; } }
-
-        public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {

@@ -190,6 +190,7 @@ public class SceneTests
     public void HittingAnObstacleExplodesTheShipAndResetsTheRunAtTheLastGoal()
     {
         StartRun();
+        Engine.Run(2f);
         scene.gameManager.stage = 1;
         scene.gameManager.nextGoal = 40;
         scene.player.score = 25;
@@ -214,7 +215,9 @@ public class SceneTests
         Assert.Equal(20, scene.player.score);
         Assert.True(Ship.z < 5f);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<Obstacle>());
-        Assert.Equal(0f, ActiveZ<MeshFilter>().Where(z => z >= 0f).Min());
+        var scenery = UnityEngine.Object.FindObjectsOfType<RepeatObject>();
+        Assert.Equal(0f, scenery.Where(r => r.GetComponent<MeshFilter>() != null).Min(r => r.transform.position.z));
+        Assert.Equal(0f, scenery.Where(r => r.GetComponent<MeshFilter>() == null).Min(r => r.transform.position.z));
         Assert.Equal(400f, scene.obstacleManager.currentZ);
 
         // Key E ends the run the same way.
