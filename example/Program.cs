@@ -45,7 +45,12 @@ public static class Program
             case "play": return Click(scene.playButton, scene.gameManager.StartPlaying);
             case "pause": return Click(scene.pauseButton, scene.gameManager.PauseGame);
             case "resume": return Click(scene.resumeButton, scene.gameManager.UnpauseGame);
-            case "menu": return Click(scene.menuButton, scene.gameManager.BackToMenu);
+            case "menu":
+                // The scene is built again at the end of that frame, and starts in the next one.
+                string error = Click(scene.menuButton, scene.gameManager.BackToMenu);
+                if (error == null)
+                    Engine.Frame();
+                return error;
             case "settings": return Click(scene.settingsButton, scene.menu.ShowSettings);
             case "back": return Click(scene.menu.settingsTransform.gameObject, scene.menu.ShowMainScreen);
             case "sfx": return Slide(scene.menu.sfxVolumeSlider, argument, scene.menu.SFXVolumeChanged);
