@@ -23,6 +23,8 @@ public class Explosion : MonoBehaviour
         transform.position = t.position;
         transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
         timer = 0;
+        cubeDirs.Clear();
+        lineDirs.Clear();
 
         foreach (var cube in cubes)
         {

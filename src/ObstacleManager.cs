@@ -130,6 +130,7 @@ public class ObstacleManager : MonoBehaviour {
     private void PlaceObstacle() {
 
         GameObject obstGameObject = null;
+        ObjectPool pool = obstPool;
         float x = 0f;
         
         int placement = Random.Range(0, 3);
@@ -160,6 +161,7 @@ public class ObstacleManager : MonoBehaviour {
                 numberNoJumps = 0;
             } else if (GameManager.instance.stage == minStageForMoving && currentObstacleCount == 0) {
                 x = middleX;
+                pool = movingObstaclePool;
                 obstGameObject = movingObstaclePool.Obtain();
                 obstGameObject.GetComponent<MovingObstacle>().speed = movingObstacleSpeed;
                 lastWasMoving = true;
@@ -191,10 +193,12 @@ public class ObstacleManager : MonoBehaviour {
                             }
 
                         } else if (Random.Range(0, 2) == 1 && GameManager.instance.stage >= minStageForMoving) {
+                            pool = movingObstaclePool;
                             obstGameObject = movingObstaclePool.Obtain();
                             obstGameObject.GetComponent<MovingObstacle>().speed = movingObstacleSpeed;
                             lastWasMoving = true;
                         } else {
+                            pool = middleHolePool;
                             obstGameObject = middleHolePool.Obtain();
                         }
 
@@ -217,9 +221,8 @@ public class ObstacleManager : MonoBehaviour {
         obstacle.player = player;
         RemoveOffscreen removeOffscreen = obstGameObject.GetComponent<RemoveOffscreen>();
         removeOffscreen.cameraTransform = cameraTransform;
-        // Every obstacle type is handed back to obstPool when it goes offscreen, whichever pool it
-        // came from.
-        removeOffscreen.pool = obstPool;
+        // Each obstacle is handed back to the pool it came from when it goes offscreen.
+        removeOffscreen.pool = pool;
 
         obstGameObject.transform.position = new Vector3(x, obstY, currentZ + distance);
 
@@ -255,7 +258,7 @@ public class ObstacleManager : MonoBehaviour {
     public IEnumerator StageAdvanceCoroutine() {
         // Waits one frame at a time while obstacles are still active, then opens an eight-gap
         // stretch before the next stage.
-        while (obstPool.activeCount > 0 && (middleHolePool.activeCount > 0 && jumpPadPool.activeCount > 0)) {
+        while (obstPool.activeCount > 0 || (middleHolePool.activeCount > 0 || jumpPadPool.activeCount > 0)) {
             yield return null;
         }
 

@@ -148,6 +148,44 @@ public class SceneTests
     }
 
     [Fact]
+    public void APassedObstacleGoesBackToThePoolItCameFrom()
+    {
+        MakeShipUnhittable();
+        scene.gameManager.stage = 2;
+        scene.obstacleManager.stageCount = 1;
+        StartRun();
+        var pool = scene.obstacleManager.movingObstaclePool;
+        while (pool.activeCount == 0)
+            Engine.Frame();
+
+        // The first obstacle of stage two moves; once passed, its own pool hands it out again.
+        var moving = UnityEngine.Object.FindObjectsOfType<MovingObstacle>().Single().gameObject;
+        Engine.Run(8f);
+        Assert.False(moving.activeInHierarchy);
+        Assert.Equal(0, pool.activeCount);
+        Assert.Same(moving, pool.Obtain());
+    }
+
+    [Fact]
+    public void AStageAdvanceWaitsUntilEveryObstacleHasPassed()
+    {
+        MakeShipUnhittable();
+        scene.obstacleManager.stageCount = 3;
+        StartRun();
+        while (!scene.checkpoint.gameObject.activeInHierarchy)
+            Engine.Frame();
+
+        float z = scene.obstacleManager.currentZ;
+        scene.obstacleManager.StageAdvance();
+        Engine.Frame();
+        Assert.Equal(3, scene.obstacleManager.currentObstacleCount);
+        for (int i = 0; i < 600 && scene.obstacleManager.currentObstacleCount == 3; i++)
+            Engine.Frame();
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<Obstacle>());
+        Assert.Equal(z + 320f, scene.obstacleManager.currentZ);
+    }
+
+    [Fact]
     public void ATouchedCheckpointAfterTheGoalOpensTheNextFasterStage()
     {
         MakeShipUnhittable();
