@@ -42,12 +42,12 @@ public class RoadManager : MonoBehaviour {
             // quad per unit of length.
             for (int j = 0; j < RoadParameters.ROAD_LANE_COUNT + 1; j++) {
                 if (j == 0 || j == RoadParameters.ROAD_LANE_COUNT) {
-                    float lineWidth = (float)0.1;
+                    float lineWidth = 0.1f;
                     builder.AddQuad(
-                        new Vector3(roadLeftEdge + (float)j - lineWidth / 2.0f, (float)0.05, (float)i),
-                        new Vector3(roadLeftEdge + (float)j + lineWidth / 2.0f, (float)0.05, (float)i),
-                        new Vector3(roadLeftEdge + (float)j + lineWidth / 2.0f, (float)0.05, (float)(i + 1)),
-                        new Vector3(roadLeftEdge + (float)j - lineWidth / 2.0f, (float)0.05, (float)(i + 1)),
+                        new Vector3(roadLeftEdge + j - lineWidth / 2.0f, 0.05f, i),
+                        new Vector3(roadLeftEdge + j + lineWidth / 2.0f, 0.05f, i),
+                        new Vector3(roadLeftEdge + j + lineWidth / 2.0f, 0.05f, i + 1),
+                        new Vector3(roadLeftEdge + j - lineWidth / 2.0f, 0.05f, i + 1),
                         Vector3.up, Color.white);
 
                 }
@@ -63,8 +63,8 @@ public class RoadManager : MonoBehaviour {
                 // Interior lane dividers, drawn on every other unit of length to make dashes.
                 if (i % 2 == 0 && j > 0) {
                     builder.AddLine(
-                        new Vector3(roadLeftEdge + (float)j, (float)0.05, (float)i),
-                        new Vector3(roadLeftEdge + (float)j, (float)0.05, (float)(i + 1)),
+                        new Vector3(roadLeftEdge + j, 0.05f, i),
+                        new Vector3(roadLeftEdge + j, 0.05f, i + 1),
                         Color.white);
                 }
             }
@@ -87,7 +87,7 @@ public class RoadManager : MonoBehaviour {
             RepeatObject repeatObject = go.GetComponent<RepeatObject>();
             MeshFilter meshFilter = go.GetComponent<MeshFilter>();
             // Segments are laid end to end, size apart, starting at z 0.
-            go.transform.position = new Vector3(0f, roadHeight, (float)i * size);
+            go.transform.position = new Vector3(0f, roadHeight, i * size);
             
             go.transform.localScale = new Vector3(RoadParameters.ROAD_LANE_WIDTH, 1f, 1f);
             repeatObject.cameraTransform = cameraTransform;
