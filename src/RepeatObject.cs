@@ -23,9 +23,9 @@ public class RepeatObject : MonoBehaviour {
             return;
         }
 
-		if (cameraTransform.transform.position.z - transform.position.z > distanceFromCamera) {
+		if (cameraTransform.position.z - transform.position.z > distanceFromCamera) {
             Vector3 pos = transform.position;
-            pos.z += (float)(size * count);
+            pos.z += size * count;
             transform.position = pos;
 
         }
