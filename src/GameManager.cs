@@ -82,9 +82,8 @@ public class GameManager : MonoBehaviour
                 // toward the hiding position and fades the high score text.
                 rt.localPosition = menuPanelHidingTransform.localPosition * menuPanelOffset;
 
-                foreach (var obj in highScoreTransform)
+                foreach (Transform t in highScoreTransform)
                 {
-                    var t = ((Transform)obj);
                     var c = t.GetComponent<Text>();
                     c.color = new Color(1, 1, 1, 1 - menuPanelOffset);
                 }
