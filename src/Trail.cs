@@ -203,7 +203,7 @@ public class Trail : MonoBehaviour {
 
 			// The colour blends by place in the list, not by age; index 0, the newest, gets
 			// beginColor.
-			Color color = Color.Lerp(beginColor, endColor, (float)i1 / (float)leftVertices.Count);
+			Color color = Color.Lerp(beginColor, endColor, (float)i1 / leftVertices.Count);
 			if (randomizeColor) {
 				color.a += UnityEngine.Random.Range(-colorRandomRange, colorRandomRange);
 			}
