@@ -258,7 +258,7 @@ public class ObstacleManager : MonoBehaviour {
     public IEnumerator StageAdvanceCoroutine() {
         // Waits one frame at a time while obstacles are still active, then opens an eight-gap
         // stretch before the next stage.
-        while (obstPool.activeCount > 0 || (middleHolePool.activeCount > 0 || jumpPadPool.activeCount > 0)) {
+        while (obstPool.activeCount > 0 || middleHolePool.activeCount > 0 || jumpPadPool.activeCount > 0) {
             yield return null;
         }
 
